@@ -238,7 +238,7 @@ public class MainScript : MonoBehaviour
 
         if(!Config.isAdFree) 
         {
-            if (advertisementsScript.TimeFromRewarderAdWatch().Hours < Config.rewardedAdResetHours)
+            if (advertisementsScript.TimeFromRewarderAdWatch().TotalHours < Config.rewardedAdResetHours)
             {
 
                 currentUser.AddBalanceForAd();
@@ -486,7 +486,7 @@ public class MainScript : MonoBehaviour
     }
 
     public void LoginByFacebookIdMd5(string facebookId) {
-        LoginBySessionId(null, facebookId, facebookId);
+        LoginBySessionId(PlayerPrefs.GetString("username"), facebookId, facebookId);
     }
 
     public void ShowFacebookLogin() {

@@ -98,8 +98,8 @@ public class ResultScreenController : MonoBehaviour
 
     /// <summary>
     /// Restarts itself every second instead of looping, and stops silently once the result canvas
-    /// is hidden. The label shows the time left from the seconds since the last rewarded ad;
-    /// finishing depends on the stored span dropping below one second.
+    /// is hidden. The label shows the time left from the seconds since the last rewarded ad, and
+    /// the bonus ends when less than a second is left.
     /// </summary>
     public IEnumerator WatchAnAdTimer()
     {
@@ -109,7 +109,7 @@ public class ResultScreenController : MonoBehaviour
             yield return new WaitForSeconds(1);
 
             watchAnAdText.text = "Time till ad bonus ends: " + string.Format("{0:D2}:{1:D2}", timespan.Minutes, timespan.Seconds);
-            if (timeSpanTillAdWatch.TotalSeconds < 1)
+            if (timespan.TotalSeconds < 1)
             {
                 controller.GetMainScript().RemoveBalanceForAd();
                 ShowWatchAnAdButton();

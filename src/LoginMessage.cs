@@ -1,0 +1,10 @@
+using System;
+
+[Serializable]
+public class LoginMessage : NetworkMessage
+{
+    public string login;
+    public string sessionId;
+    public string facebookUserId;
+    public bool isTrial;
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class LoginResponse
+{
+    public string data;
+    public string username;
+}

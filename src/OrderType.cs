@@ -1,0 +1,5 @@
+public enum OrderType
+{
+    buy,
+    sell
+}

@@ -1,0 +1,9 @@
+public enum ScreenType
+{
+    AccountLogin,
+    LoginSelectScreen,
+    MainMenuScreen,
+    OptionsScreen,
+    RegisterScreen,
+    GameScreen
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class VersionIn
+{
+    public string currentVersion;
+    public bool forceUpdate;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class VersionOut : NetworkMessage
+{
+    public string version;
+}
