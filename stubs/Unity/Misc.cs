@@ -92,8 +92,6 @@ namespace UnityEngine
             var file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".txt");
             return File.Exists(file) ? new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) } : null;
         }
-
-        public static T Load<T>(string path) where T : Object => Load(path) as T;
     }
 
     // On System.Text.Json with public fields; nulls are kept.

@@ -20,8 +20,6 @@ namespace UnityEngine
         public Vector3 lossyScale => parentTransform is null ? localScale : Mul(parentTransform.lossyScale, localScale);
 
         public Transform parent { get => parentTransform; set => SetParent(value, true); }
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         public void SetParent(Transform parent, bool worldPositionStays = true)
         {
