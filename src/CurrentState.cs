@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// time is the whole seconds already spent in the state.
+/// time is the second of the state in progress, counting from 1.
 /// </summary>
 [Serializable]
 public class CurrentState
