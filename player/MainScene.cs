@@ -69,7 +69,11 @@ public static class MainScene
         prefabRoot.SetActive(false);
         GameObject orderButton = Prefab(prefabRoot, "OrderButton", typeof(OrderController), new Vector2(200, 60));
         Child(orderButton, "Captition").AddComponent<Text>();
-        orderButton.GetComponent<OrderController>().captition = orderButton.transform.Find("Captition").GetComponent<Text>();
+        OrderController order = orderButton.GetComponent<OrderController>();
+        order.captition = orderButton.transform.Find("Captition").GetComponent<Text>();
+        order.defaultColor = Color.white;
+        order.profitColor = new Color(0.6f, 1, 0.6f);
+        order.lossColor = new Color(1, 0.6f, 0.6f);
         GameObject scoreRecord = Prefab(prefabRoot, "ScoreRecord", typeof(ScoreRecordLabel), new Vector2(600, 40));
         prefabs = new Dictionary<string, GameObject>
         {
@@ -83,7 +87,7 @@ public static class MainScene
         {
             Fill(component);
         }
-        Fill(orderButton.GetComponent<OrderController>());
+        Fill(order);
         Fill(scoreRecord.GetComponent<ScoreRecordLabel>());
     }
 

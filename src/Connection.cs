@@ -90,20 +90,21 @@ public class Connection : MonoBehaviour
             this.wasConnected = true;
             this.lastError = null;
         }
+        else if (this.wasConnected)
+        {
+            this.wasConnected = false;
+            this.lastError = this.webSocket.error;
+            Debug.Log("Connection lost: " + this.lastError);
+            foreach (Action listener in this.onDisconnectListeners.ToArray())
+            {
+                listener();
+            }
+        }
         else if (this.webSocket.error != null && this.webSocket.error != this.lastError)
         {
             // Retries fail the same way many times a second; each new failure is told once.
             this.lastError = this.webSocket.error;
             Debug.Log("Cannot connect to " + Config.serverAddress + ": " + this.lastError);
-        }
-        else if (this.wasConnected)
-        {
-            this.wasConnected = false;
-            Debug.Log("Connection lost: " + this.webSocket.error);
-            foreach (Action listener in this.onDisconnectListeners.ToArray())
-            {
-                listener();
-            }
         }
     }
 

@@ -18,6 +18,7 @@ public class WebSocket
     private ClientWebSocket socket = new ClientWebSocket();
     private ConcurrentQueue<string> received = new ConcurrentQueue<string>();
     private object sendLock = new object();
+    private bool closed;
 
     public WebSocket(string url)
     {
@@ -54,7 +55,11 @@ public class WebSocket
         }
         catch (Exception e)
         {
-            error = e.Message;
+            // Closing the socket here ends the receive too, which is no error.
+            if (!closed)
+            {
+                error = e.Message;
+            }
         }
     }
 
@@ -101,6 +106,7 @@ public class WebSocket
 
     public void Close()
     {
+        closed = true;
         socket.Abort();
     }
 }
