@@ -114,6 +114,7 @@ public class GameScript : MonoBehaviour
                 profit += currentOrder.profit;
                 currentOrder.orderController.Destroy();
                 orders.Remove(currentOrder);
+                i--;
             }
             else
             {
