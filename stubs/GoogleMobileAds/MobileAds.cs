@@ -16,6 +16,7 @@ namespace GoogleMobileAds.Api
     public class BannerView
     {
         private string adUnitId;
+        private bool shown;
 
         public BannerView(string adUnitId)
         {
@@ -24,19 +25,27 @@ namespace GoogleMobileAds.Api
 
         public void Show()
         {
-            Console.WriteLine("Ad: banner " + adUnitId + " shown");
+            SetShown(true);
         }
 
         public void Hide()
         {
-            Console.WriteLine("Ad: banner " + adUnitId + " hidden");
+            SetShown(false);
+        }
+
+        // Logged when it changes.
+        private void SetShown(bool shown)
+        {
+            if (this.shown != shown)
+            {
+                this.shown = shown;
+                Console.WriteLine("Ad: banner " + adUnitId + (shown ? " shown" : " hidden"));
+            }
         }
     }
 
     public class Reward : EventArgs
     {
-        public string Type;
-        public double Amount;
     }
 
     public class RewardedAd
@@ -66,7 +75,7 @@ namespace GoogleMobileAds.Api
         {
             loaded = false;
             Console.WriteLine("Ad: rewarded ad " + adUnitId + " watched");
-            OnUserEarnedReward?.Invoke(this, new Reward() { Type = "balance", Amount = 1 });
+            OnUserEarnedReward?.Invoke(this, new Reward());
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
     }

@@ -97,7 +97,7 @@ namespace UnityEngine
 
     public class Sprite : Object { }
 
-    public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
+    public enum TouchScreenKeyboardType { Default }
 
     public class TouchScreenKeyboard
     {
