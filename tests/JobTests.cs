@@ -102,6 +102,11 @@ public class JobTests : GameTest
             controller.loginSelectScreenController.OnFacebookLoginButton();
             OnMainMenu();
             Assert.AreEqual(name, main.currentUser.username);
+
+            main.connection.Disconnect();
+            Load("main_scene", false);
+            OnMainMenu();
+            Assert.AreEqual(name, main.currentUser.username);
         }
         finally
         {

@@ -190,6 +190,17 @@ public class RuleTests : GameTest
     }
 
     [Test]
+    public void AdBonusIsAddedOnlyWithinItsHoursOfTheReward()
+    {
+        foreach (double hoursAgo in new[] { 0.5, 24.5 })
+        {
+            PlayerPrefs.SetString("lastRewardedAdTime", System.DateTime.UtcNow.AddHours(-hoursAgo).Ticks.ToString());
+            main.SetSettings(new Settings() { balance = 10000 });
+            Assert.AreEqual(hoursAgo < Config.rewardedAdResetHours ? 10000 + Config.rewardedAdBalance : 10000, main.currentUser.startingBalance);
+        }
+    }
+
+    [Test]
     public void StateTimeCountsDownToTheNextStateAndResultIncludesWarmup()
     {
         main.warmupTime = 10;
