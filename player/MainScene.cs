@@ -68,9 +68,8 @@ public static class MainScene
         GameObject prefabRoot = new GameObject("Prefabs");
         prefabRoot.SetActive(false);
         GameObject orderButton = Prefab(prefabRoot, "OrderButton", typeof(OrderController), new Vector2(200, 60));
-        Child(orderButton, "Captition").AddComponent<Text>();
         OrderController order = orderButton.GetComponent<OrderController>();
-        order.captition = orderButton.transform.Find("Captition").GetComponent<Text>();
+        order.captition = Child(orderButton, "Captition").AddComponent<Text>();
         order.defaultColor = Color.white;
         order.profitColor = new Color(0.6f, 1, 0.6f);
         order.lossColor = new Color(1, 0.6f, 0.6f);
