@@ -22,7 +22,7 @@ public class Sender
         return message;
     }
 
-    private void Send(object message)
+    private void Send(NetworkMessage message)
     {
         connection.webSocket.SendString(JsonUtility.ToJson(message));
     }
@@ -77,7 +77,7 @@ public class Sender
 
     public void SetUsernameAndSessionId(string username, string sessionId)
     {
-        Send(new { type = "user", username, sessionId });
+        Send(new UserMessage() { type = "user", username = username, sessionId = sessionId });
     }
 
     public void UnSetUsernameAndSessionId()
@@ -97,17 +97,17 @@ public class Sender
 
     public void Result(float profit)
     {
-        Send(new { type = "result", profit });
+        Send(new ResultMessage() { type = "result", profit = profit });
     }
 
     public void Message(string text)
     {
-        Send(new { type = "message", message = text });
+        Send(new ChatMessage() { type = "message", message = text });
     }
 
     public void ConfirmCode(string code)
     {
-        Send(new { type = "code", code });
+        Send(new CodeMessage() { type = "code", code = code });
     }
 
     public void ConfirmPhoneRequirement()

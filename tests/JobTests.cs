@@ -254,7 +254,7 @@ public class JobTests : GameTest
         using (ClientWebSocket other = new ClientWebSocket())
         {
             other.ConnectAsync(new Uri(Config.serverAddress), default).Wait();
-            string frame = JsonUtility.ToJson(new { type = "user", username = name, sessionId = Utils.GenerateSessionID(name, "secret1") });
+            string frame = JsonUtility.ToJson(new UserMessage() { type = "user", username = name, sessionId = Utils.GenerateSessionID(name, "secret1") });
             other.SendAsync(Encoding.UTF8.GetBytes(frame), WebSocketMessageType.Text, true, default).Wait();
             Until(() => controller.CurrentScreen == ScreenType.LoginSelectScreen);
         }

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class CodeMessage : NetworkMessage
+{
+    public string code;
+}
