@@ -59,17 +59,19 @@ public class Connection : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// MainScript adds its listener anew after every reconnect, as a new lambda; an owner keeps
+    /// one listener.
+    /// </summary>
     public void AddOnDisconnectListener(Action listener)
     {
+        this.onDisconnectListeners.RemoveAll(l => l.Target == listener.Target);
         this.onDisconnectListeners.Add(listener);
     }
 
-    /// <summary>
-    /// Callers hand in a new lambda each time, so listeners are matched by their owner.
-    /// </summary>
     public void RemoveOnDisconnectListener(Action listener)
     {
-        this.onDisconnectListeners.RemoveAll(l => l.Target == listener.Target);
+        this.onDisconnectListeners.Remove(listener);
     }
 
     void Update()

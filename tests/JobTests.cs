@@ -225,6 +225,9 @@ public class JobTests : GameTest
             main.connection.Disconnect();
             OpenGame();
             PlayAsGuest();
+            main.Kick(new Kick());
+            Until(() => main.connection.IsConnected());
+            Engine.Step();
             own.StopAsync().Wait();
             GameObject wifi = Field<GameObject>(controller.loadingScreenController, "wifiAnimation");
             Until(() => controller.loadingScreenController.IsActive() && wifi.activeSelf);
