@@ -12,7 +12,8 @@ using UnityEngine.UI;
 ///                        picks the N-th (from 1) where there are several
 ///   Type.field text      types into an InputField (a Toggle takes on/off, a Dropdown an index)
 ///   Type                 prints the component's texts, fields, buttons, toggles and dropdowns
-/// While the on-screen keyboard is open, a line is typed into it.
+/// While the on-screen keyboard is open, a line is typed into it. A button or field that the
+/// game locks or hides refuses its command.
 /// </summary>
 public static class Commands
 {
@@ -22,6 +23,24 @@ public static class Commands
         { "OptionsScreenController.languageDropdown", "OnLanguageChange" },
         { "OptionsScreenController.emailInputField", "OnEmailChange" },
         { "RegisterScreenController.registerToggle", "OnToggleCheck" }
+    };
+
+    // The button the scene binds to a handler, where the game locks or hides it.
+    static readonly Dictionary<string, string> handlerButtons = new Dictionary<string, string>
+    {
+        { "GameScreenController.OnBuyButton", "buyButton" },
+        { "GameScreenController.OnSellButton", "sellButton" },
+        { "RegisterScreenController.OnRegisterConfirm", "registerConfirmButton" },
+        { "ResultScreenController.OnWatchAnAddButtonClick", "watchAnAdButton" },
+        { "OptionsScreenController.OnResendPhoneConfirmationButton", "resendPhoneConfirmationButton" },
+        { "OptionsScreenController.OnResendEmailConfirmationButton", "resendEmailConfirmationButton" },
+        { "OptionsScreenController.OnGetEmailFromFacebookButton", "getEmailFromFacebookButton" },
+        { "OptionsScreenController.OnGetFirstNameFromFacebookButton", "getFirstNameFromFacebookButton" },
+        { "OptionsScreenController.OnGetLastNameFromFacebookButton", "getLastNameFromFacebookButton" },
+        { "OptionsScreenController.OnConnectWithFacebookButton", "connectWithFacebookButton" },
+        { "MenuScreenController.OnOptionsButtonClick", "optionsButton" },
+        { "MenuScreenController.OnRegisterButtonClick", "registerButton" },
+        { "OrderController.OnButtonClick", "button" }
     };
 
     const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
@@ -58,6 +77,11 @@ public static class Commands
             }
             else if (type.GetMethod(member, Members) != null)
             {
+                string button;
+                if (handlerButtons.TryGetValue(type.Name + "." + member, out button) && Refuses(Field<Selectable>(component, button), button))
+                {
+                    return;
+                }
                 Call(component, member, argument);
             }
             else
@@ -100,6 +124,10 @@ public static class Commands
     static void TypeInto(Component component, FieldInfo field, string text)
     {
         object target = field.GetValue(component);
+        if (target is Selectable && Refuses((Selectable)target, field.Name))
+        {
+            return;
+        }
         if (target is InputField)
         {
             ((InputField)target).text = text;
@@ -165,6 +193,16 @@ public static class Commands
             return "button" + Locked((Selectable)value);
         }
         return null;
+    }
+
+    static bool Refuses(Selectable selectable, string name)
+    {
+        if (selectable.interactable && selectable.gameObject.activeInHierarchy)
+        {
+            return false;
+        }
+        Console.WriteLine(name + " is " + (selectable.gameObject.activeInHierarchy ? "locked" : "hidden") + ".");
+        return true;
     }
 
     static string Locked(Selectable selectable)

@@ -60,6 +60,8 @@ public class RuleTests : GameTest
         PriceTo(1.35f);
         Assert.False(controller.gameScreenController.buyButton.interactable);
         Assert.False(controller.gameScreenController.sellButton.interactable);
+        Commands.Run("GameScreenController.OnBuyButton");
+        Assert.AreEqual(2, game.orders.Count);
     }
 
     [Test]
