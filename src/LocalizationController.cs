@@ -107,7 +107,7 @@ public class LocalizationController : MonoBehaviour
 		optionsStartingBalanceText.text = Utils.GetLocaleString("startingBalance");
 		optionsGetMoreBlanceText.text = Utils.GetLocaleString("getMoreBalance");
 		optionsFirstNameText.text = Utils.GetLocaleString("firstName");
-		optionsLastNameText.text = Utils.GetLocaleString("fastName");
+		optionsLastNameText.text = Utils.GetLocaleString("lastName");
 		optionsPhoneText.text = Utils.GetLocaleString("phoneNumber");
 		optionsPhoneCodeText.text = Utils.GetLocaleString("phoneCode");
 		optionsEmailText.text = Utils.GetLocaleString("email");

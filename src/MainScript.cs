@@ -567,7 +567,7 @@ public class MainScript : MonoBehaviour
     public string GetRandomLogin(int length, string signs) {
         char[] chars = signs.ToCharArray();
         string output = string.Empty;
-        for (int i = 0; i < length + 1; i++) {
+        for (int i = 0; i < length; i++) {
             var x = UnityEngine.Random.Range(0, chars.Length);
             output = chars[x] + output;
         }

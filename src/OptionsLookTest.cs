@@ -88,8 +88,8 @@ public class OptionsLookTest : PlayModeTest
     [TestCaseSource(typeof(TestVariables), "OptionsLookTestCases")]
     public bool ObjectActive(string objectName)
     {
-        GameObject gameObject = ((Selectable) GetOptionsScreenControllerGameObject(objectName)).gameObject;
-        return ((Selectable) GetOptionsScreenControllerGameObject(objectName)).gameObject.activeSelf;
+        GameObject gameObject = GetOptionsScreenControllerGameObject(objectName).gameObject;
+        return GetOptionsScreenControllerGameObject(objectName).gameObject.activeSelf;
     }
     
     [UnityTest]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -14,14 +15,14 @@ public static class PlotPointArrayManager
     }
 
     /// <summary>
-    /// The file holds space-separated floats parsed with the current culture, in triplets of ratio,
+    /// The file holds space-separated floats in the invariant culture, in triplets of ratio,
     /// EUR and USD. A missing resource makes the cast's result null.
     /// </summary>
     public static float[] GetPointsFromFile(int id)
     {
         string textFileContents = ((TextAsset)(Resources.Load(id.ToString()))).text;
         char[] delimiters = new char[] { ' ' };
-        return Array.ConvertAll(textFileContents.Split(delimiters), float.Parse);
+        return Array.ConvertAll(textFileContents.Split(delimiters), value => float.Parse(value, CultureInfo.InvariantCulture));
     }
 
     static string ArrayToString(float[] input)
@@ -29,7 +30,7 @@ public static class PlotPointArrayManager
         string result = string.Empty;
         foreach (float floatVal in input)
         {
-            result += (floatVal + " ");
+            result += (floatVal.ToString(CultureInfo.InvariantCulture) + " ");
         }
         return result.TrimEnd(' ');
     }
@@ -53,7 +54,7 @@ public static class PlotPointArrayManager
             float changeValue2 = simpleFibbonaciSequence[5];
             for (int i = 1; i < 6; i++)
             {
-                if (probilityNumber1 < 1000f / Mathf.Pow(2, i))
+                if (probilityNumber1 < 1000f - 1000f / Mathf.Pow(2, i))
                 {
                     changeValue1 = simpleFibbonaciSequence[i - 1];
                     break;
@@ -62,7 +63,7 @@ public static class PlotPointArrayManager
 
             for (int i = 1; i < 6; i++)
             {
-                if (probilityNumber2 < 1000f / Mathf.Pow(2, i))
+                if (probilityNumber2 < 1000f - 1000f / Mathf.Pow(2, i))
                 {
                     changeValue2 = simpleFibbonaciSequence[i - 1];
                     break;

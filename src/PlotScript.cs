@@ -208,9 +208,9 @@ public class PlotScript : MonoBehaviour
         {
             currentCameraPosition = Camera.main.transform.position;
             // After the last point currentPlotPoint equals the array length; this runs one more
-            // time before Tick stops the plot. The camera damps toward having the latest point at
-            // 60% of the viewport height.
-            var absouluteY = plotPoints[currentPlotPoint] * zoomFactor;
+            // time before Tick stops the plot, on the last point. The camera damps toward having
+            // the latest point at 60% of the viewport height.
+            var absouluteY = plotPoints[Mathf.Clamp(currentPlotPoint, 0, plotPoints.Length - 1)] * zoomFactor;
             Vector3 currentCameraPositionInViewPort = Camera.main.WorldToViewportPoint(new Vector3(currentCameraPosition.x, absouluteY));
             var diffrence = absouluteY - Camera.main.ViewportToWorldPoint(new Vector3(0.5f, 0.6f, currentCameraPositionInViewPort.z)).y;
             Vector3 targetPosition = Camera.main.transform.position + new Vector3(0, diffrence);
@@ -238,9 +238,6 @@ public class PlotScript : MonoBehaviour
         return instance;
     }
 
-    /// <summary>
-    /// Destroys transaction lines but does not clear the list, so it keeps stale entries.
-    /// </summary>
     public void TurnOff()
     {
         isRunning = false;
@@ -253,6 +250,7 @@ public class PlotScript : MonoBehaviour
         {
             Destroy(lines[i]);
         }
+        lines.Clear();
         gameObject.SetActive(false);
     }
 }

@@ -20,7 +20,7 @@ public class UpdateScreenController : MonoBehaviour
     {
         if (isUpdaceCrucial)
         {
-            popupWindow.Initialize(Utils.GetLocaleString("necessaryUpdateScreenHeader"), Utils.GetLocaleString("necessaryUpdateScreenText"), true, false, false, false, null, null, OnUpdateAccept);
+            popupWindow.Initialize(Utils.GetLocaleString("necessaryUpdateScreenHeader"), Utils.GetLocaleString("necessaryUpdateScreenText"), true, false, false, false, null, null, OnCrucialUpdateAccept);
         }
         else
         {

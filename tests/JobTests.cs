@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.WebSockets;
@@ -286,6 +287,19 @@ public class JobTests : GameTest
         {
             File.Delete(Path.Combine(Application.dataPath, "Resources", "900.txt"));
         }
-        Assert.AreEqual(1800, PlotPointArrayManager.GetPointsFromFile(1).Length);
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("pl-PL");
+        try
+        {
+            Assert.AreEqual(1800, PlotPointArrayManager.GetPointsFromFile(1).Length);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+
+        // Steps of 1 come half the time, 2 a quarter, and so on; the largest, 13, about 3 %.
+        float[] walk = PlotPointArrayManager.GeneratePoints(3000);
+        Assert.That(Enumerable.Range(1, 2999).Count(j => Math.Abs(walk[j * 3 + 1] - walk[j * 3 - 2]) > 12 * 0.00123f), Is.LessThan(300));
     }
 }

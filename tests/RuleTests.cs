@@ -91,6 +91,25 @@ public class RuleTests : GameTest
     }
 
     [Test]
+    public void PlotJoinedAfterItsLastPointStopsThere()
+    {
+        System.IO.TextWriter stderr = System.Console.Error;
+        System.IO.StringWriter errors = new System.IO.StringWriter();
+        System.Console.SetError(errors);
+        try
+        {
+            main.gameTime = 60;
+            game.OnGameStart(1, 61);
+            Until(() => !Field<bool>(plot, "isRunning"));
+        }
+        finally
+        {
+            System.Console.SetError(stderr);
+        }
+        Assert.That(errors.ToString(), Does.Not.Contain("IndexOutOfRange"));
+    }
+
+    [Test]
     public void OptionalUpdateIsOfferedOnANewVersionThenAfterThreeLaunchesWithoutIt()
     {
         GameObject popup = controller.popupWindow.windowPanel;
@@ -103,9 +122,12 @@ public class RuleTests : GameTest
         CollectionAssert.AreEqual(new[] { true, false, false, false, true }, offered);
 
         popup.SetActive(false);
+        controller.updateScreenController.canvas.SetActive(true);
         VersionAnswer(true);
         Assert.True(popup.activeSelf);
         Assert.False(controller.popupWindow.cancelButton.gameObject.activeSelf);
+        controller.popupWindow.OnOk();
+        Assert.True(controller.updateScreenController.canvas.activeSelf);
     }
 
     [Test]
