@@ -18,8 +18,6 @@ public class LoginScreenController : MonoBehaviour
     [SerializeField]
     Animator animator;
 
-    public LoginScreenController() { }
-
     public void SetVersion(string versionText)
     {
         this.versionText.text = "Version " + versionText + ".";

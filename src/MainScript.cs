@@ -622,9 +622,6 @@ public class MainScript : MonoBehaviour
             HideLoadingScreen();
             controller.registerScreenController.SetLoginTaken();
         }
-
-        request = null;
-        response = null;
     }
 
     public void ShowLoadingScreen(string actionText) {

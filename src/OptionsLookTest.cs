@@ -88,7 +88,6 @@ public class OptionsLookTest : PlayModeTest
     [TestCaseSource(typeof(TestVariables), "OptionsLookTestCases")]
     public bool ObjectActive(string objectName)
     {
-        GameObject gameObject = GetOptionsScreenControllerGameObject(objectName).gameObject;
         return GetOptionsScreenControllerGameObject(objectName).gameObject.activeSelf;
     }
     

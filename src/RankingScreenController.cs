@@ -68,9 +68,7 @@ public class RankingScreenController : MonoBehaviour {
 
         float contentHeight = 0f;
         for(int i = 0; i < ranking.data.Length; i++) {
-            ScoreRecordLabel recordLabel = null;
-
-            recordLabel = Instantiate(scoreRecordPrefab).GetComponent<ScoreRecordLabel>();
+            ScoreRecordLabel recordLabel = Instantiate(scoreRecordPrefab).GetComponent<ScoreRecordLabel>();
 
             // Label height is measured from the first instance only and then cached for every
             // later call.

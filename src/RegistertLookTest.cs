@@ -55,13 +55,13 @@ public class RegistertLookTest : PlayModeTest
     [TestCaseSource(typeof(TestVariables), "RegisterLookTestCases")]
     public bool ObjectActive(string objectName)
     {
-        return ((Selectable) GetRegisterScreenControllerGameObject(objectName)).gameObject.activeSelf;
+        return GetRegisterScreenControllerGameObject(objectName).gameObject.activeSelf;
     }
     
     [Test]
     [TestCaseSource(typeof(TestVariables), "RegisterLookInteractibleTestCases")]
     public bool ObjectInteractable(string objectName)
     {
-        return ((Selectable) GetRegisterScreenControllerGameObject(objectName)).interactable;
+        return GetRegisterScreenControllerGameObject(objectName).interactable;
     }
 }

@@ -26,7 +26,7 @@ public class ScoreRecordLabel : MonoBehaviour
         this.positionText.text = position.ToString() + ". ";
         this.nickText.text = nick;
         this.scoreText.text = Utils.CurrencyFormat(score);
-        base.GetComponent<Button>().interactable = interactable;
+        GetComponent<Button>().interactable = interactable;
         if(isPlayer)
         {
             this.backgroundImage.sprite = playerImage;
