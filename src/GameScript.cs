@@ -84,11 +84,11 @@ public class GameScript : MonoBehaviour
         StartTransaction(OrderType.buy);
     }
 
-    void StartTransaction(OrderType oderType)
+    void StartTransaction(OrderType orderType)
     {
-        UnityEngine.UI.Button buyOrderLabel = mainScript.controller.gameScreenController.CreateTransaction(oderType);
+        UnityEngine.UI.Button orderButton = mainScript.controller.gameScreenController.CreateTransaction(orderType);
 
-        Order newOrder = new Order(oderType, plotScript.currentEurUsd, buyOrderLabel, mainScript.controller, plotScript);
+        Order newOrder = new Order(orderType, plotScript.currentEurUsd, orderButton, mainScript.controller, plotScript);
 
         // Margin is the current EUR price times 1000 per lot; with a price of 4.2 and one lot that
         // is 4200.
@@ -138,14 +138,14 @@ public class GameScript : MonoBehaviour
         {
             mainScript.controller.gameScreenController.EnableTransactionButtons();
         }
-        float percentageAboveThreadshold = 0;
+        float percentageAboveThreshold = 0;
         if (orderMargins > 0)
         {
             // Balance over total margin. Below 0.6 the worst loser is flagged; below 0.3 it is
             // force-closed and counted on the next tick. For example, a balance of 2500 against a
             // margin of 10000 gives 0.25, which forces a close.
             float relativeSavings = mainScript.currentBalance / orderMargins;
-            percentageAboveThreadshold = relativeSavings * 100;
+            percentageAboveThreshold = relativeSavings * 100;
             if (relativeSavings > 0.6 && wasMarked)
             {
                 MarkMaxLoss(false);
@@ -160,7 +160,7 @@ public class GameScript : MonoBehaviour
             }
         }
 
-        mainScript.controller.gameScreenController.SetPercentageValue(percentageAboveThreadshold);
+        mainScript.controller.gameScreenController.SetPercentageValue(percentageAboveThreshold);
 
     }
 
@@ -174,7 +174,7 @@ public class GameScript : MonoBehaviour
             return;
         }
 
-        int index = GetMaxIndex();
+        int index = GetMaxLossIndex();
 
         if (index > -100)
         {
@@ -184,7 +184,7 @@ public class GameScript : MonoBehaviour
 
     void CloseMaxLoss()
     {
-        int index = GetMaxIndex();
+        int index = GetMaxLossIndex();
         if (index > -100)
             orders[index].closed = true;
     }
@@ -193,7 +193,7 @@ public class GameScript : MonoBehaviour
     /// Returns the index of the order with the most negative profit, or -100 when no order is
     /// losing. Losses below -1000000 are never picked.
     /// </summary>
-    int GetMaxIndex()
+    int GetMaxLossIndex()
     {
         int index = -100;
         float min = 1000000f;
@@ -253,11 +253,11 @@ public class Order
     /// </summary>
     public void Calculate(float currentPrice, float currentUsdPrice)
     {
-        float dcBase = currentPrice - this.currentPrice;
+        float priceChange = currentPrice - this.currentPrice;
         if (orderType == OrderType.sell)
-            dcBase *= -1;
+            priceChange *= -1;
 
-        profit = (dcBase / 0.0001f) * currentUsdPrice;
+        profit = (priceChange / 0.0001f) * currentUsdPrice;
     }
 
 }

@@ -89,7 +89,7 @@ public class PlayModeTest
         };
 
         // Compares references only; a canvas not in this list is never checked.
-        bool boolToRetrun = true;
+        bool isOnlyActive = true;
 
         for (int i = 0; i < gameObjects.Length; i++)
         {
@@ -97,11 +97,11 @@ public class PlayModeTest
             // to be assigned.
             if (gameObjects[i] != canvas && gameObjects[i].activeSelf)
             {
-                boolToRetrun = false;
+                isOnlyActive = false;
                 break;
             }
         }
 
-        return boolToRetrun;
+        return isOnlyActive;
     }
 }

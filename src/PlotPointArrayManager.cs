@@ -42,30 +42,30 @@ public static class PlotPointArrayManager
     /// </summary>
     public static float[] GeneratePoints(int length)
     {
-        float[] simpleFibbonaciSequence = { 1, 2, 3, 5, 8, 13 };
+        float[] simpleFibonacciSequence = { 1, 2, 3, 5, 8, 13 };
         float firstVal = 4.2f;
         float lastVal = 3.1f;
         float[] result = new float[length * 3];
         for (int j = 0; j < length; j++)
         {
-            float probilityNumber1 = UnityEngine.Random.Range(0, 1000);
-            float probilityNumber2 = UnityEngine.Random.Range(0, 1000);
-            float changeValue1 = simpleFibbonaciSequence[5];
-            float changeValue2 = simpleFibbonaciSequence[5];
+            float probabilityNumber1 = UnityEngine.Random.Range(0, 1000);
+            float probabilityNumber2 = UnityEngine.Random.Range(0, 1000);
+            float changeValue1 = simpleFibonacciSequence[5];
+            float changeValue2 = simpleFibonacciSequence[5];
             for (int i = 1; i < 6; i++)
             {
-                if (probilityNumber1 < 1000f - 1000f / Mathf.Pow(2, i))
+                if (probabilityNumber1 < 1000f - 1000f / Mathf.Pow(2, i))
                 {
-                    changeValue1 = simpleFibbonaciSequence[i - 1];
+                    changeValue1 = simpleFibonacciSequence[i - 1];
                     break;
                 }
             }
 
             for (int i = 1; i < 6; i++)
             {
-                if (probilityNumber2 < 1000f - 1000f / Mathf.Pow(2, i))
+                if (probabilityNumber2 < 1000f - 1000f / Mathf.Pow(2, i))
                 {
-                    changeValue2 = simpleFibbonaciSequence[i - 1];
+                    changeValue2 = simpleFibonacciSequence[i - 1];
                     break;
                 }
             }

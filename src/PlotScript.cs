@@ -72,7 +72,7 @@ public class PlotScript : MonoBehaviour
             var startXPos = plotGeneratorStartPositionX - (currentPlotPoint - i) * 0.05f;
             if (UnityEngine.Camera.main.WorldToViewportPoint(transform.position + new Vector3(startXPos, 0)).x > 0)
             {
-                CratePlotPoint(plotPointsEurUsd[i], startXPos);
+                CreatePlotPoint(plotPointsEurUsd[i], startXPos);
             }
         }
         if (lineRenderer.positionCount > 0)
@@ -92,7 +92,7 @@ public class PlotScript : MonoBehaviour
     /// <summary>
     /// Y is scaled by the zoom factor only after the min and max labels use the raw price.
     /// </summary>
-    void CratePlotPoint(float y, float xPosition)
+    void CreatePlotPoint(float y, float xPosition)
     {
         gameScreenController.SetCurrentPrice(y);//Set current price label
 
@@ -184,7 +184,7 @@ public class PlotScript : MonoBehaviour
             if (Time.time - timer > singleTickTime / 1000f)
             {
                 timer = Time.time;
-                CratePlotPoint(plotPointsEurUsd[currentPlotPoint], this.transform.InverseTransformPoint(plotGeneratorStartPosition).x);
+                CreatePlotPoint(plotPointsEurUsd[currentPlotPoint], this.transform.InverseTransformPoint(plotGeneratorStartPosition).x);
                 currentEurUsd = plotPointsEurUsd[currentPlotPoint];
                 currentEur = plotPointsEur[currentPlotPoint];
                 currentUsd = plotPointsUsd[currentPlotPoint++];
@@ -210,10 +210,10 @@ public class PlotScript : MonoBehaviour
             // After the last point currentPlotPoint equals the array length; this runs one more
             // time before Tick stops the plot, on the last point. The camera damps toward having
             // the latest point at 60% of the viewport height.
-            var absouluteY = plotPoints[Mathf.Clamp(currentPlotPoint, 0, plotPoints.Length - 1)] * zoomFactor;
-            Vector3 currentCameraPositionInViewPort = Camera.main.WorldToViewportPoint(new Vector3(currentCameraPosition.x, absouluteY));
-            var diffrence = absouluteY - Camera.main.ViewportToWorldPoint(new Vector3(0.5f, 0.6f, currentCameraPositionInViewPort.z)).y;
-            Vector3 targetPosition = Camera.main.transform.position + new Vector3(0, diffrence);
+            var absoluteY = plotPoints[Mathf.Clamp(currentPlotPoint, 0, plotPoints.Length - 1)] * zoomFactor;
+            Vector3 currentCameraPositionInViewPort = Camera.main.WorldToViewportPoint(new Vector3(currentCameraPosition.x, absoluteY));
+            var difference = absoluteY - Camera.main.ViewportToWorldPoint(new Vector3(0.5f, 0.6f, currentCameraPositionInViewPort.z)).y;
+            Vector3 targetPosition = Camera.main.transform.position + new Vector3(0, difference);
             Camera.main.transform.position = Vector3.SmoothDamp(Camera.main.transform.position, targetPosition, ref velocity, spanTime);
         }
 

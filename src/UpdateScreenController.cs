@@ -16,9 +16,9 @@ public class UpdateScreenController : MonoBehaviour
     /// optional update has accept and cancel, where cancel just hides the canvas and the popup
     /// closes itself.
     /// </summary>
-    public void ShowPopup(bool isUpdaceCrucial)
+    public void ShowPopup(bool isUpdateCrucial)
     {
-        if (isUpdaceCrucial)
+        if (isUpdateCrucial)
         {
             popupWindow.Initialize(Utils.GetLocaleString("necessaryUpdateScreenHeader"), Utils.GetLocaleString("necessaryUpdateScreenText"), true, false, false, false, null, null, OnCrucialUpdateAccept);
         }
