@@ -111,7 +111,7 @@ public class GameScreenController : MonoBehaviour
     /// <summary>
     /// Two-column grid: odd indices go to the right column at x = button width, even ones to the
     /// left. Each row is one button height; e.g. height 40 gives index 0 at y -20, index 1 at y
-    /// -20, index 2 at y -60, index 3 at y -60, before the offset below.
+    /// -20, index 2 at y -60, index 3 at y -60, after the offset below.
     /// </summary>
     Vector3 GetButtonPosition(int index) {
         Vector3 buttonPosition = Vector3.zero;
@@ -124,8 +124,8 @@ public class GameScreenController : MonoBehaviour
         {
             buttonPosition.y = -(transactionButtonSize.y / 2.0f) * (index - 1);
         }
-        // Shifts by half a width and minus one height; index 0 ends at (w/2, -h/2 - h... )
-        // relative to content pivot, so the grid depends on the content's pivot being top-left.
+        // Shifts by half a width and minus one height; index 0 ends at (w/2, -h/2) relative to
+        // the content pivot, so the grid depends on the content's pivot being top-left.
         return buttonPosition + new Vector3(transactionButtonSize.x / 2.0f, -transactionButtonSize.y);
     }
 

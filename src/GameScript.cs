@@ -191,7 +191,7 @@ public class GameScript : MonoBehaviour
 
     /// <summary>
     /// Returns the index of the order with the most negative profit, or -100 when no order is
-    /// losing. Losses below -1000000 are never picked.
+    /// losing.
     /// </summary>
     int GetMaxLossIndex()
     {
